@@ -14,6 +14,7 @@ namespace BelriNor.Stubs
     public static class BulkRoutes
     {
         private const string Workspace = "/restapi/v2/workspaces/{ws:long}";
+        private const string Bulk = "/restapi/v2/bulk/workspaces/{ws:long}";
 
         public static void Map(WebApplication app, Store store)
         {
@@ -22,11 +23,125 @@ namespace BelriNor.Stubs
                 return Ok(ImportNew(store, ctx, ReadRows(ctx)));
             });
 
+            app.MapPost(Workspace + "/views/{view:long}/data", (HttpContext ctx) =>
+            {
+                return Ok(Import(store.View(ctx), Str(Cfg(ctx), "importType"), ReadRows(ctx), Cfg(ctx)));
+            });
+
             app.MapGet(Workspace + "/views/{view:long}/data", (HttpContext ctx) =>
             {
                 string responseFormat = Str(Cfg(ctx), "responseFormat");
-                return Results.Bytes(Export(store.View(ctx), responseFormat, Cfg(ctx)), responseFormat == "json" ? "application/json" : "text/csv");
+                return Results.Bytes(Export(store.View(ctx), responseFormat, Cfg(ctx)), ContentType(responseFormat));
             });
+
+            app.MapPost(Bulk + "/data", (HttpContext ctx) =>
+            {
+                return ImportJob(store, ctx, ImportNew(store, ctx, ReadRows(ctx)));
+            });
+
+            app.MapPost(Bulk + "/views/{view:long}/data", (HttpContext ctx) =>
+            {
+                return ImportJob(store, ctx, Import(store.View(ctx), Str(Cfg(ctx), "importType"), ReadRows(ctx), Cfg(ctx)));
+            });
+
+            app.MapPost(Bulk + "/data/batch", (HttpContext ctx) =>
+            {
+                return ImportBatch(store, ctx, rows => ImportNew(store, ctx, rows));
+            });
+
+            app.MapPost(Bulk + "/views/{view:long}/data/batch", (HttpContext ctx) =>
+            {
+                View view = store.View(ctx);
+                return ImportBatch(store, ctx, rows => Import(view, Str(Cfg(ctx), "importType"), rows, Cfg(ctx)));
+            });
+
+            app.MapGet(Bulk + "/importjobs/{job:long}", (HttpContext ctx) =>
+            {
+                return Ok(store.Job(ctx, store.ImportJobs).Details);
+            });
+
+            app.MapGet(Bulk + "/views/{view:long}/data", (HttpContext ctx) =>
+            {
+                return ExportJob(store, ctx, Export(store.View(ctx), Str(Cfg(ctx), "responseFormat"), Cfg(ctx)));
+            });
+
+            app.MapGet(Bulk + "/data", (HttpContext ctx) =>
+            {
+                (List<string> columns, List<object[]> rows) = store.Workspace(ctx).Query(Str(Cfg(ctx), "sqlQuery"), new object[0]);
+                return ExportJob(store, ctx, Store.Format(columns, rows, Str(Cfg(ctx), "responseFormat")));
+            });
+
+            app.MapGet(Bulk + "/exportjobs/{job:long}", (HttpContext ctx) =>
+            {
+                return Ok(store.Job(ctx, store.ExportJobs).Details);
+            });
+
+            app.MapGet(Bulk + "/exportjobs/{job:long}/data", (HttpContext ctx) =>
+            {
+                Job job = store.Job(ctx, store.ExportJobs);
+                return Results.Bytes(job.Content, ContentType((string)job.Details["responseFormat"]));
+            });
+        }
+
+        private static string ContentType(string responseFormat)
+        {
+            return responseFormat == "json" ? "application/json" : "text/csv";
+        }
+
+        /// <summary>
+        /// Keeps a finished import as a job whose details show it, and answers its ID.
+        /// </summary>
+        private static IResult ImportJob(Store store, HttpContext ctx, Dictionary<string, object> details)
+        {
+            long jobId = store.NextId();
+            details["jobId"] = jobId.ToString();
+            details["jobStatus"] = "JOB COMPLETED";
+            store.ImportJobs[jobId] = new Job { Workspace = store.Workspace(ctx), Details = details };
+            return Ok(new Dictionary<string, object> { { "jobId", jobId.ToString() } });
+        }
+
+        /// <summary>
+        /// Keeps an export's content as a job, and answers its ID.
+        /// </summary>
+        private static IResult ExportJob(Store store, HttpContext ctx, byte[] content)
+        {
+            long jobId = store.NextId();
+            var details = new Dictionary<string, object>
+            {
+                { "jobId", jobId.ToString() },
+                { "jobStatus", "JOB COMPLETED" },
+                { "responseFormat", Str(Cfg(ctx), "responseFormat") }
+            };
+            store.ExportJobs[jobId] = new Job { Workspace = store.Workspace(ctx), Details = details, Content = content };
+            return Ok(new Dictionary<string, object> { { "jobId", jobId.ToString() } });
+        }
+
+        /// <summary>
+        /// Adds a batch to the upload its batchKey names; batchKey "start" opens a new upload and
+        /// answers its key. On the last batch all the upload's rows are imported as one job.
+        /// </summary>
+        private static IResult ImportBatch(Store store, HttpContext ctx, Func<List<List<string>>, Dictionary<string, object>> import)
+        {
+            JsonElement config = Cfg(ctx);
+            string batchKey = Str(config, "batchKey");
+            List<List<string>> rows = ReadRows(ctx);
+            if (batchKey == "start")
+            {
+                batchKey = store.NextId().ToString();
+                store.Batches[batchKey] = rows;
+            }
+            else
+            {
+                List<List<string>> upload = store.Batches.GetValueOrDefault(batchKey) ?? throw new Exception("No batch upload with key " + batchKey);
+                upload.AddRange(rows.Skip(1));
+            }
+            if (!Flag(config, "isLastBatch"))
+            {
+                return Ok(new Dictionary<string, object> { { "batchKey", batchKey } });
+            }
+            rows = store.Batches[batchKey];
+            store.Batches.Remove(batchKey);
+            return ImportJob(store, ctx, import(rows));
         }
 
         /// <summary>
@@ -55,7 +170,7 @@ namespace BelriNor.Stubs
         private static Dictionary<string, object> ImportNew(Store store, HttpContext ctx, List<List<string>> rows)
         {
             JsonElement config = Cfg(ctx);
-            bool autoIdentify = string.Equals(Str(config, "autoIdentify"), "true", StringComparison.OrdinalIgnoreCase);
+            bool autoIdentify = Flag(config, "autoIdentify");
             var columns = new List<Column>();
             for (int i = 0; i < rows[0].Count; i++)
             {
@@ -64,9 +179,7 @@ namespace BelriNor.Stubs
                 columns.Add(store.NewColumn(rows[0][i], number ? "NUMBER" : "PLAIN"));
             }
             View view = store.CreateView(store.Workspace(ctx), Str(config, "tableName"), columns);
-            Dictionary<string, object> data = Import(view, "append", rows, config);
-            data["viewId"] = view.Id.ToString();
-            return data;
+            return Import(view, "append", rows, config);
         }
 
         /// <summary>
@@ -111,7 +224,7 @@ namespace BelriNor.Stubs
                 { "successRowCount", rows.Count - 1 },
                 { "importTime", DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss") }
             };
-            return new Dictionary<string, object> { { "importSummary", view.LastImport } };
+            return new Dictionary<string, object> { { "viewId", view.Id.ToString() }, { "importSummary", view.LastImport } };
         }
 
         /// <summary>

@@ -114,6 +114,14 @@ namespace BelriNor.Stubs
         }
 
         /// <summary>
+        /// Whether a config value is true, as a boolean or as the text "true" or "True".
+        /// </summary>
+        internal static bool Flag(JsonElement config, string key)
+        {
+            return string.Equals(Str(config, key), "true", StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
         /// The WHERE clause of the config's criteria, run as given; none without criteria.
         /// </summary>
         internal static string Where(JsonElement config)

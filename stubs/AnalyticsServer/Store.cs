@@ -96,6 +96,7 @@ namespace BelriNor.Stubs
         public readonly Dictionary<long, View> Views = new Dictionary<long, View>();
         public readonly Dictionary<long, Job> ImportJobs = new Dictionary<long, Job>();
         public readonly Dictionary<long, Job> ExportJobs = new Dictionary<long, Job>();
+        public readonly Dictionary<string, List<List<string>>> Batches = new Dictionary<string, List<List<string>>>();
 
         public long NextId()
         {
