@@ -13,70 +13,70 @@ namespace BelriNor.Stubs
 {
     public static class BulkRoutes
     {
-        private const string Workspace = "/restapi/v2/workspaces/{ws:long}";
-        private const string Bulk = "/restapi/v2/bulk/workspaces/{ws:long}";
+        private const string WorkspacePath = "/restapi/v2/workspaces/{ws:long}";
+        private const string BulkPath = "/restapi/v2/bulk/workspaces/{ws:long}";
 
         public static void Map(WebApplication app, Store store)
         {
-            app.MapPost(Workspace + "/data", (HttpContext ctx) =>
+            app.MapPost(WorkspacePath + "/data", (HttpContext ctx) =>
             {
                 return Ok(ImportNew(store, ctx, ReadRows(ctx)));
             });
 
-            app.MapPost(Workspace + "/views/{view:long}/data", (HttpContext ctx) =>
+            app.MapPost(WorkspacePath + "/views/{view:long}/data", (HttpContext ctx) =>
             {
                 return Ok(Import(store.View(ctx), Str(Cfg(ctx), "importType"), ReadRows(ctx), Cfg(ctx)));
             });
 
-            app.MapGet(Workspace + "/views/{view:long}/data", (HttpContext ctx) =>
+            app.MapGet(WorkspacePath + "/views/{view:long}/data", (HttpContext ctx) =>
             {
                 string responseFormat = Str(Cfg(ctx), "responseFormat");
                 return Results.Bytes(Export(store.View(ctx), responseFormat, Cfg(ctx)), ContentType(responseFormat));
             });
 
-            app.MapPost(Bulk + "/data", (HttpContext ctx) =>
+            app.MapPost(BulkPath + "/data", (HttpContext ctx) =>
             {
                 return ImportJob(store, ctx, ImportNew(store, ctx, ReadRows(ctx)));
             });
 
-            app.MapPost(Bulk + "/views/{view:long}/data", (HttpContext ctx) =>
+            app.MapPost(BulkPath + "/views/{view:long}/data", (HttpContext ctx) =>
             {
                 return ImportJob(store, ctx, Import(store.View(ctx), Str(Cfg(ctx), "importType"), ReadRows(ctx), Cfg(ctx)));
             });
 
-            app.MapPost(Bulk + "/data/batch", (HttpContext ctx) =>
+            app.MapPost(BulkPath + "/data/batch", (HttpContext ctx) =>
             {
                 return ImportBatch(store, ctx, rows => ImportNew(store, ctx, rows));
             });
 
-            app.MapPost(Bulk + "/views/{view:long}/data/batch", (HttpContext ctx) =>
+            app.MapPost(BulkPath + "/views/{view:long}/data/batch", (HttpContext ctx) =>
             {
                 View view = store.View(ctx);
                 return ImportBatch(store, ctx, rows => Import(view, Str(Cfg(ctx), "importType"), rows, Cfg(ctx)));
             });
 
-            app.MapGet(Bulk + "/importjobs/{job:long}", (HttpContext ctx) =>
+            app.MapGet(BulkPath + "/importjobs/{job:long}", (HttpContext ctx) =>
             {
                 return Ok(store.Job(ctx, store.ImportJobs).Details);
             });
 
-            app.MapGet(Bulk + "/views/{view:long}/data", (HttpContext ctx) =>
+            app.MapGet(BulkPath + "/views/{view:long}/data", (HttpContext ctx) =>
             {
                 return ExportJob(store, ctx, Export(store.View(ctx), Str(Cfg(ctx), "responseFormat"), Cfg(ctx)));
             });
 
-            app.MapGet(Bulk + "/data", (HttpContext ctx) =>
+            app.MapGet(BulkPath + "/data", (HttpContext ctx) =>
             {
                 (List<string> columns, List<object[]> rows) = store.Workspace(ctx).Query(Str(Cfg(ctx), "sqlQuery"), new object[0]);
                 return ExportJob(store, ctx, Store.Format(columns, rows, Str(Cfg(ctx), "responseFormat")));
             });
 
-            app.MapGet(Bulk + "/exportjobs/{job:long}", (HttpContext ctx) =>
+            app.MapGet(BulkPath + "/exportjobs/{job:long}", (HttpContext ctx) =>
             {
                 return Ok(store.Job(ctx, store.ExportJobs).Details);
             });
 
-            app.MapGet(Bulk + "/exportjobs/{job:long}/data", (HttpContext ctx) =>
+            app.MapGet(BulkPath + "/exportjobs/{job:long}/data", (HttpContext ctx) =>
             {
                 Job job = store.Job(ctx, store.ExportJobs);
                 return Results.Bytes(job.Content, ContentType((string)job.Details["responseFormat"]));

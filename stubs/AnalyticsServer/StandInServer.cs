@@ -86,6 +86,11 @@ namespace BelriNor.Stubs
             return Results.Json(new Dictionary<string, object> { { "status", "success" }, { "data", data } });
         }
 
+        internal static IResult Ok()
+        {
+            return Ok(new Dictionary<string, object>());
+        }
+
         private static Task Failure(HttpContext ctx, int statusCode, string message)
         {
             ctx.Response.StatusCode = statusCode;

@@ -17,6 +17,20 @@ namespace BelriNor.Stubs
         public long Id;
         public string Name;
         public string Type;
+        public bool Hidden;
+        public Dictionary<string, object> Lookup;
+
+        public Dictionary<string, object> Info()
+        {
+            return new Dictionary<string, object>
+            {
+                { "columnId", Id.ToString() },
+                { "columnName", Name },
+                { "dataType", Type },
+                { "isHidden", Hidden },
+                { "lookup", Lookup }
+            };
+        }
     }
 
     public class View
@@ -26,10 +40,24 @@ namespace BelriNor.Stubs
         public string Name;
         public List<Column> Columns = new List<Column>();
         public Dictionary<string, object> LastImport = new Dictionary<string, object>();
+        public bool Favorite;
+        public string PrivateUrl;
+        public string PublicUrl;
+        public Dictionary<string, JsonElement> PublishConfig = new Dictionary<string, JsonElement>();
+        public JsonElement? SharedDetails;
+        /// <summary>
+        /// Views built on this one, and the analyses and similar views asked for.
+        /// </summary>
+        public List<Dictionary<string, object>> Dependents = new List<Dictionary<string, object>>();
 
         public Column Column(string name)
         {
             return Columns.FirstOrDefault(c => c.Name == name) ?? throw new Exception("No column " + name + " in view " + Id);
+        }
+
+        public Column Column(long columnId)
+        {
+            return Columns.FirstOrDefault(c => c.Id == columnId) ?? throw new Exception("No column with ID " + columnId + " in view " + Id);
         }
     }
 

@@ -11,11 +11,11 @@ namespace BelriNor.Stubs
 {
     public static class ViewRoutes
     {
-        private const string View = "/restapi/v2/workspaces/{ws:long}/views/{view:long}";
+        private const string ViewPath = "/restapi/v2/workspaces/{ws:long}/views/{view:long}";
 
         public static void Map(WebApplication app, Store store)
         {
-            app.MapPost(View + "/rows", (HttpContext ctx) =>
+            app.MapPost(ViewPath + "/rows", (HttpContext ctx) =>
             {
                 View view = store.View(ctx);
                 List<JsonProperty> columns = Cfg(ctx).GetProperty("columns").EnumerateObject().ToList();
@@ -25,7 +25,7 @@ namespace BelriNor.Stubs
                 return Ok(new Dictionary<string, object> { { "columns", Store.Record(names, rows[0]) } });
             });
 
-            app.MapPut(View + "/rows", (HttpContext ctx) =>
+            app.MapPut(ViewPath + "/rows", (HttpContext ctx) =>
             {
                 View view = store.View(ctx);
                 List<JsonProperty> columns = Cfg(ctx).GetProperty("columns").EnumerateObject().ToList();
@@ -34,12 +34,251 @@ namespace BelriNor.Stubs
                 return Ok(new Dictionary<string, object> { { "updatedColumns", columns.Select(c => c.Name) }, { "updatedRows", updated.ToString() } });
             });
 
-            app.MapDelete(View + "/rows", (HttpContext ctx) =>
+            app.MapDelete(ViewPath + "/rows", (HttpContext ctx) =>
             {
                 View view = store.View(ctx);
                 int deleted = view.Workspace.Execute("DELETE FROM " + Store.Quote(view.Name) + Where(Cfg(ctx)), new object[0]);
                 return Ok(new Dictionary<string, object> { { "deletedRows", deleted.ToString() } });
             });
+
+            app.MapPut(ViewPath, (HttpContext ctx) =>
+            {
+                View view = store.View(ctx);
+                string name = Str(Cfg(ctx), "viewName");
+                view.Workspace.Execute("ALTER TABLE " + Store.Quote(view.Name) + " RENAME TO " + Store.Quote(name), new object[0]);
+                view.Name = name;
+                return Ok();
+            });
+
+            app.MapDelete(ViewPath, (HttpContext ctx) =>
+            {
+                View view = store.View(ctx);
+                view.Workspace.Execute("DROP TABLE " + Store.Quote(view.Name), new object[0]);
+                store.Views.Remove(view.Id);
+                return Ok();
+            });
+
+            app.MapPost(ViewPath + "/saveas", (HttpContext ctx) =>
+            {
+                View view = store.View(ctx);
+                string name = Str(Cfg(ctx), "viewName");
+                View copy = store.CreateView(view.Workspace, name, view.Columns.Select(c => store.NewColumn(c.Name, c.Type)).ToList());
+                string columns = string.Join(", ", view.Columns.Select(c => Store.Quote(c.Name)));
+                view.Workspace.Execute("INSERT INTO " + Store.Quote(name) + " (" + columns + ") SELECT " + columns + " FROM " + Store.Quote(view.Name) + " ORDER BY rowid", new object[0]);
+                view.Dependents.Add(new Dictionary<string, object> { { "type", "saveas" }, { "viewId", copy.Id.ToString() }, { "viewName", name } });
+                return Ok(new Dictionary<string, object> { { "viewId", copy.Id.ToString() } });
+            });
+
+            app.MapPost(ViewPath + "/similarviews", (HttpContext ctx) =>
+            {
+                View view = store.View(ctx);
+                View reference = store.View(ctx, long.Parse(Str(Cfg(ctx), "referenceViewId")));
+                view.Dependents.Add(new Dictionary<string, object> { { "type", "similarviews" }, { "referenceViewId", reference.Id.ToString() }, { "folderId", Str(Cfg(ctx), "folderId") } });
+                return Ok();
+            });
+
+            app.MapPost(ViewPath + "/autoanalyse", (HttpContext ctx) =>
+            {
+                store.View(ctx).Dependents.Add(new Dictionary<string, object> { { "type", "analysis" } });
+                return Ok();
+            });
+
+            app.MapPost(ViewPath + "/columns/{column:long}/autoanalyse", (HttpContext ctx) =>
+            {
+                View view = store.View(ctx);
+                Column column = view.Column(Id(ctx, "column"));
+                view.Dependents.Add(new Dictionary<string, object> { { "type", "analysis" }, { "columnId", column.Id.ToString() } });
+                return Ok();
+            });
+
+            app.MapGet(ViewPath + "/dependents", (HttpContext ctx) =>
+            {
+                return Ok(new Dictionary<string, object> { { "views", store.View(ctx).Dependents } });
+            });
+
+            app.MapPost(ViewPath + "/sync", (HttpContext ctx) =>
+            {
+                store.View(ctx).LastImport = new Dictionary<string, object> { { "importType", "sync" }, { "importStatus", "requested" } };
+                return Ok();
+            });
+
+            app.MapGet(ViewPath + "/importdetails", (HttpContext ctx) =>
+            {
+                return Ok(store.View(ctx).LastImport);
+            });
+
+            app.MapPost(ViewPath + "/favorite", (HttpContext ctx) =>
+            {
+                store.View(ctx).Favorite = true;
+                return Ok();
+            });
+
+            app.MapDelete(ViewPath + "/favorite", (HttpContext ctx) =>
+            {
+                store.View(ctx).Favorite = false;
+                return Ok();
+            });
+
+            app.MapGet(ViewPath + "/metadata", (HttpContext ctx) =>
+            {
+                View view = store.View(ctx);
+                return Ok(new Dictionary<string, object>
+                {
+                    { "viewId", view.Id.ToString() },
+                    { "viewName", view.Name },
+                    { "viewType", "Table" },
+                    { "isFavorite", view.Favorite },
+                    { "columns", view.Columns.Select(c => c.Info()) },
+                    { "sharedDetails", view.SharedDetails }
+                });
+            });
+
+            app.MapGet(ViewPath + "/publish", (HttpContext ctx) =>
+            {
+                return Ok(new Dictionary<string, object> { { "viewUrl", ViewUrl(ctx, store.View(ctx)) } });
+            });
+
+            app.MapGet(ViewPath + "/publish/embed", (HttpContext ctx) =>
+            {
+                return Ok(new Dictionary<string, object> { { "embedUrl", ViewUrl(ctx, store.View(ctx)) + "?embed=true" } });
+            });
+
+            app.MapGet(ViewPath + "/publish/privatelink", (HttpContext ctx) =>
+            {
+                View view = store.View(ctx);
+                return Ok(new Dictionary<string, object> { { "privateUrl", view.PrivateUrl ?? throw new Exception("View " + view.Id + " has no private link") } });
+            });
+
+            app.MapPost(ViewPath + "/publish/privatelink", (HttpContext ctx) =>
+            {
+                View view = store.View(ctx);
+                view.PrivateUrl = ViewUrl(ctx, view) + "?privatelink=" + Guid.NewGuid().ToString("N");
+                return Ok(new Dictionary<string, object> { { "privateUrl", view.PrivateUrl } });
+            });
+
+            app.MapDelete(ViewPath + "/publish/privatelink", (HttpContext ctx) =>
+            {
+                store.View(ctx).PrivateUrl = null;
+                return Ok();
+            });
+
+            app.MapPost(ViewPath + "/publish/public", (HttpContext ctx) =>
+            {
+                View view = store.View(ctx);
+                view.PublicUrl = view.PublicUrl ?? ViewUrl(ctx, view) + "?public=" + Guid.NewGuid().ToString("N");
+                return Ok(new Dictionary<string, object> { { "publicUrl", view.PublicUrl } });
+            });
+
+            app.MapDelete(ViewPath + "/publish/public", (HttpContext ctx) =>
+            {
+                store.View(ctx).PublicUrl = null;
+                return Ok();
+            });
+
+            app.MapGet(ViewPath + "/publish/config", (HttpContext ctx) =>
+            {
+                return Ok(store.View(ctx).PublishConfig);
+            });
+
+            app.MapPut(ViewPath + "/publish/config", (HttpContext ctx) =>
+            {
+                View view = store.View(ctx);
+                foreach (JsonProperty setting in Cfg(ctx).EnumerateObject())
+                {
+                    view.PublishConfig[setting.Name] = setting.Value;
+                }
+                return Ok();
+            });
+
+            app.MapPut(ViewPath + "/share", (HttpContext ctx) =>
+            {
+                store.View(ctx).SharedDetails = Cfg(ctx);
+                return Ok();
+            });
+
+            app.MapGet(ViewPath + "/share/userpermissions", (HttpContext ctx) =>
+            {
+                store.View(ctx);
+                // Who the caller is only the real service knows; the stand-in answers as to the owner.
+                var permissions = new[] { "read", "export", "vud", "addRow", "updateRow", "deleteRow", "deleteAllRows", "import", "share" }.ToDictionary(p => p, p => true);
+                return Ok(new Dictionary<string, object> { { "permissions", permissions } });
+            });
+
+            app.MapPost(ViewPath + "/columns", (HttpContext ctx) =>
+            {
+                View view = store.View(ctx);
+                Column column = store.NewColumn(Str(Cfg(ctx), "columnName"), Str(Cfg(ctx), "dataType"));
+                view.Workspace.Execute("ALTER TABLE " + Store.Quote(view.Name) + " ADD COLUMN " + Store.Quote(column.Name) + " " + Store.SqlType(column.Type), new object[0]);
+                view.Columns.Add(column);
+                return Ok(new Dictionary<string, object> { { "columnId", column.Id.ToString() } });
+            });
+
+            app.MapPut(ViewPath + "/columns/{column:long}", (HttpContext ctx) =>
+            {
+                View view = store.View(ctx);
+                Column column = view.Column(Id(ctx, "column"));
+                string name = Str(Cfg(ctx), "columnName");
+                view.Workspace.Execute("ALTER TABLE " + Store.Quote(view.Name) + " RENAME COLUMN " + Store.Quote(column.Name) + " TO " + Store.Quote(name), new object[0]);
+                column.Name = name;
+                return Ok();
+            });
+
+            app.MapDelete(ViewPath + "/columns/{column:long}", (HttpContext ctx) =>
+            {
+                View view = store.View(ctx);
+                Column column = view.Column(Id(ctx, "column"));
+                view.Workspace.Execute("ALTER TABLE " + Store.Quote(view.Name) + " DROP COLUMN " + Store.Quote(column.Name), new object[0]);
+                view.Columns.Remove(column);
+                return Ok();
+            });
+
+            app.MapPost(ViewPath + "/columns/{column:long}/lookup", (HttpContext ctx) =>
+            {
+                Column column = store.View(ctx).Column(Id(ctx, "column"));
+                View reference = store.View(ctx, long.Parse(Str(Cfg(ctx), "referenceViewId")));
+                Column referenceColumn = reference.Column(long.Parse(Str(Cfg(ctx), "referenceColumnId")));
+                column.Lookup = new Dictionary<string, object> { { "referenceViewId", reference.Id.ToString() }, { "referenceColumnId", referenceColumn.Id.ToString() } };
+                return Ok();
+            });
+
+            app.MapDelete(ViewPath + "/columns/{column:long}/lookup", (HttpContext ctx) =>
+            {
+                store.View(ctx).Column(Id(ctx, "column")).Lookup = null;
+                return Ok();
+            });
+
+            app.MapPut(ViewPath + "/columns/hide", (HttpContext ctx) =>
+            {
+                return SetHidden(store, ctx, true);
+            });
+
+            app.MapPut(ViewPath + "/columns/show", (HttpContext ctx) =>
+            {
+                return SetHidden(store, ctx, false);
+            });
+
+            app.MapPut(ViewPath + "/columns/reorder", (HttpContext ctx) =>
+            {
+                View view = store.View(ctx);
+                List<Column> first = Cfg(ctx).GetProperty("columns").EnumerateArray().Select(id => view.Column(id.GetInt64())).ToList();
+                view.Columns = first.Concat(view.Columns.Except(first)).ToList();
+                return Ok();
+            });
+        }
+
+        private static IResult SetHidden(Store store, HttpContext ctx, bool hidden)
+        {
+            View view = store.View(ctx);
+            foreach (JsonElement id in Cfg(ctx).GetProperty("columnIds").EnumerateArray())
+            {
+                view.Column(id.GetInt64()).Hidden = hidden;
+            }
+            return Ok();
+        }
+
+        private static string ViewUrl(HttpContext ctx, View view)
+        {
+            return ctx.Request.Scheme + "://" + ctx.Request.Host + "/open-view/" + view.Id;
         }
     }
 }

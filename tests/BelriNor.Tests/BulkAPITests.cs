@@ -25,10 +25,7 @@ namespace BelriNor.Tests
 
         private string ExportCsv(long viewId, Dictionary<string, object> config = null)
         {
-            using (var reader = new StreamReader(_bulk.ExportData(viewId, "csv", config)))
-            {
-                return reader.ReadToEnd();
-            }
+            return StandIn.Read(_bulk.ExportData(viewId, "csv", config));
         }
 
         [Fact]
@@ -121,11 +118,7 @@ namespace BelriNor.Tests
             string path = Path.GetTempFileName();
 
             _bulk.ExportBulkData(viewJobId, path);
-            string sqlRows;
-            using (var reader = new StreamReader(_bulk.ExportBulkData(sqlJobId)))
-            {
-                sqlRows = reader.ReadToEnd();
-            }
+            string sqlRows = StandIn.Read(_bulk.ExportBulkData(sqlJobId));
 
             Assert.Equal("JOB COMPLETED", _bulk.GetExportJobDetails(viewJobId).GetProperty("jobStatus").GetString());
             Assert.Equal("Region,Item,Price\nEast,Pen,12.5\nWest,Book,300\n", File.ReadAllText(path));

@@ -52,6 +52,14 @@ namespace BelriNor.Tests
             return long.Parse(data.GetProperty("viewId").GetString());
         }
 
+        public static string Read(Stream stream)
+        {
+            using (var reader = new StreamReader(stream))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
         public static string WriteFile(string content)
         {
             string path = Path.GetTempFileName();
