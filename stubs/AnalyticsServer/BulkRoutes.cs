@@ -229,14 +229,14 @@ namespace BelriNor.Stubs
 
         /// <summary>
         /// The view's rows in the given format: its columns, or those named in selectedColumns,
-        /// filtered by criteria, in import order.
+        /// filtered by criteria, in the view's sort order.
         /// </summary>
         private static byte[] Export(View view, string responseFormat, JsonElement config)
         {
             string selected = Str(config, "selectedColumns");
             IEnumerable<string> names = selected == null ? view.Columns.Select(c => c.Name) : selected.Split(',').Select(name => view.Column(name.Trim()).Name);
             string sql = "SELECT " + string.Join(", ", names.Select(Store.Quote)) + " FROM " + Store.Quote(view.Name) + Where(config);
-            (List<string> columns, List<object[]> rows) = view.Workspace.Query(sql + " ORDER BY rowid", new object[0]);
+            (List<string> columns, List<object[]> rows) = view.Workspace.Query(sql + " ORDER BY " + view.OrderBy(), new object[0]);
             return Store.Format(columns, rows, responseFormat);
         }
     }

@@ -49,10 +49,33 @@ namespace BelriNor.Stubs
         /// Views built on this one, and the analyses and similar views asked for.
         /// </summary>
         public List<Dictionary<string, object>> Dependents = new List<Dictionary<string, object>>();
+        /// <summary>
+        /// Formula columns under "formulacolumns" and aggregate formulas under "aggregateformulas".
+        /// </summary>
+        public Dictionary<string, List<Dictionary<string, object>>> Formulas = new Dictionary<string, List<Dictionary<string, object>>>
+        {
+            { "formulacolumns", new List<Dictionary<string, object>>() },
+            { "aggregateformulas", new List<Dictionary<string, object>>() }
+        };
+        /// <summary>
+        /// The sort columns, and "ASC" or "DESC"; no columns sort in import order.
+        /// </summary>
+        public List<Column> SortColumns = new List<Column>();
+        public string SortOrder;
+        public List<long> Tags = new List<long>();
+        public List<Dictionary<string, object>> Alerts = new List<Dictionary<string, object>>();
 
         public Column Column(string name)
         {
             return Columns.FirstOrDefault(c => c.Name == name) ?? throw new Exception("No column " + name + " in view " + Id);
+        }
+
+        /// <summary>
+        /// The ORDER BY list of the view's sort, then import order.
+        /// </summary>
+        public string OrderBy()
+        {
+            return string.Concat(SortColumns.Where(Columns.Contains).Select(c => Store.Quote(c.Name) + " " + SortOrder + ", ")) + "rowid";
         }
 
         public Column Column(long columnId)

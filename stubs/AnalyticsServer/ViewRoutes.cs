@@ -264,6 +264,116 @@ namespace BelriNor.Stubs
                 view.Columns = first.Concat(view.Columns.Except(first)).ToList();
                 return Ok();
             });
+
+            foreach ((string path, string key) in new[] { ("formulacolumns", "formulaColumns"), ("aggregateformulas", "aggregateFormulas") })
+            {
+                app.MapGet(ViewPath + "/" + path, (HttpContext ctx) =>
+                {
+                    return Ok(new Dictionary<string, object> { { key, store.View(ctx).Formulas[path] } });
+                });
+
+                app.MapPost(ViewPath + "/" + path, (HttpContext ctx) =>
+                {
+                    string formulaId = store.NextId().ToString();
+                    store.View(ctx).Formulas[path].Add(Formula(formulaId, Str(Cfg(ctx), "formulaName"), Str(Cfg(ctx), "expression")));
+                    return Ok(new Dictionary<string, object> { { "formulaId", formulaId } });
+                });
+
+                app.MapPut(ViewPath + "/" + path + "/{formula:long}", (HttpContext ctx) =>
+                {
+                    FindFormula(store.View(ctx), path, Id(ctx, "formula"))["expression"] = Str(Cfg(ctx), "expression");
+                    return Ok();
+                });
+
+                app.MapDelete(ViewPath + "/" + path + "/{formula:long}", (HttpContext ctx) =>
+                {
+                    View view = store.View(ctx);
+                    view.Formulas[path].Remove(FindFormula(view, path, Id(ctx, "formula")));
+                    return Ok();
+                });
+            }
+
+            app.MapPost(ViewPath + "/formulas/copy", (HttpContext ctx) =>
+            {
+                View view = store.View(ctx);
+                string orgId = ctx.Request.Headers["ZANALYTICS-DEST-ORGID"];
+                orgId = string.IsNullOrEmpty(orgId) ? ctx.Request.Headers["ZANALYTICS-ORGID"] : orgId;
+                Workspace destination = store.Workspace(orgId, long.Parse(Str(Cfg(ctx), "destWorkspaceId")));
+                View destView = store.Views.Values.FirstOrDefault(v => v.Workspace == destination && v.Name == view.Name)
+                    ?? throw new Exception("Workspace " + destination.Key + " has no table named " + view.Name);
+                foreach (JsonElement name in Cfg(ctx).GetProperty("formulaColumnNames").EnumerateArray())
+                {
+                    Dictionary<string, object> formula = view.Formulas["formulacolumns"].FirstOrDefault(f => (string)f["formulaName"] == name.GetString())
+                        ?? throw new Exception("No formula column named " + name.GetString() + " in view " + view.Id);
+                    destView.Formulas["formulacolumns"].Add(Formula(store.NextId().ToString(), name.GetString(), (string)formula["expression"]));
+                }
+                return Ok();
+            });
+
+            app.MapGet(ViewPath + "/columns/{column:long}/dependents", (HttpContext ctx) =>
+            {
+                View view = store.View(ctx);
+                Column column = view.Column(Id(ctx, "column"));
+                // A formula names a column as "Name", in double quotes.
+                var formulas = view.Formulas.Values.SelectMany(f => f).Where(f => ((string)f["expression"]).Contains(Store.Quote(column.Name)));
+                var lookups = store.Views.Values.Where(v => v.Workspace == view.Workspace).SelectMany(v => v.Columns.Where(c => c.Lookup != null && (string)c.Lookup["referenceColumnId"] == column.Id.ToString())
+                    .Select(c => new Dictionary<string, object> { { "viewId", v.Id.ToString() }, { "columnId", c.Id.ToString() } }));
+                return Ok(new Dictionary<string, object> { { "formulas", formulas }, { "lookups", lookups } });
+            });
+
+            app.MapPut(ViewPath + "/data/sort", (HttpContext ctx) =>
+            {
+                View view = store.View(ctx);
+                JsonElement config = Cfg(ctx);
+                view.SortColumns = Flag(config, "resetSort") ? new List<Column>() : config.GetProperty("columns").EnumerateArray().Select(id => view.Column(id.GetInt64())).ToList();
+                view.SortOrder = Str(config, "sortOrder") == "2" ? "DESC" : "ASC";
+                return Ok();
+            });
+
+            app.MapGet(ViewPath + "/tags", (HttpContext ctx) =>
+            {
+                return Ok(new Dictionary<string, object> { { "tags", store.View(ctx).Tags.Select(id => new Dictionary<string, object> { { "tagId", id.ToString() } }) } });
+            });
+
+            app.MapPost(ViewPath + "/tags", (HttpContext ctx) =>
+            {
+                View view = store.View(ctx);
+                view.Tags = view.Tags.Union(Cfg(ctx).GetProperty("tagIds").EnumerateArray().Select(id => id.GetInt64())).ToList();
+                return Ok();
+            });
+
+            app.MapDelete(ViewPath + "/tags", (HttpContext ctx) =>
+            {
+                View view = store.View(ctx);
+                view.Tags = Flag(Cfg(ctx), "dissociateAll") ? new List<long>() : view.Tags.Except(Cfg(ctx).GetProperty("tagIds").EnumerateArray().Select(id => id.GetInt64())).ToList();
+                return Ok();
+            });
+
+            app.MapGet(ViewPath + "/alerts", (HttpContext ctx) =>
+            {
+                return Ok(new Dictionary<string, object> { { "alerts", store.View(ctx).Alerts } });
+            });
+
+            app.MapPost(ViewPath + "/alerts", (HttpContext ctx) =>
+            {
+                View view = store.View(ctx);
+                JsonElement config = Cfg(ctx);
+                string alertId = store.NextId().ToString();
+                view.Alerts.Add(new Dictionary<string, object>
+                {
+                    { "alertId", alertId },
+                    { "alertName", Str(config, "alertName") },
+                    { "scheduleDetails", config.GetProperty("scheduleDetails") },
+                    { "rules", config.GetProperty("rules") }
+                });
+                return Ok(new Dictionary<string, object> { { "alertId", alertId } });
+            });
+
+            app.MapGet(ViewPath + "/alerts/metadata", (HttpContext ctx) =>
+            {
+                View view = store.View(ctx);
+                return Ok(new Dictionary<string, object> { { "viewId", view.Id.ToString() }, { "viewName", view.Name }, { "columns", view.Columns.Select(c => c.Info()) } });
+            });
         }
 
         private static IResult SetHidden(Store store, HttpContext ctx, bool hidden)
@@ -274,6 +384,17 @@ namespace BelriNor.Stubs
                 view.Column(id.GetInt64()).Hidden = hidden;
             }
             return Ok();
+        }
+
+        private static Dictionary<string, object> Formula(string formulaId, string formulaName, string expression)
+        {
+            return new Dictionary<string, object> { { "formulaId", formulaId }, { "formulaName", formulaName }, { "expression", expression } };
+        }
+
+        private static Dictionary<string, object> FindFormula(View view, string path, long formulaId)
+        {
+            return view.Formulas[path].FirstOrDefault(f => (string)f["formulaId"] == formulaId.ToString())
+                ?? throw new Exception("No formula with ID " + formulaId + " in view " + view.Id);
         }
 
         private static string ViewUrl(HttpContext ctx, View view)

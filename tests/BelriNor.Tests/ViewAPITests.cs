@@ -157,5 +157,100 @@ namespace BelriNor.Tests
             Assert.Throws<Exception>(() => otherWorkspace.AddFavorite());
             Assert.Contains("No column with ID 5", Assert.Throws<Exception>(() => _view.RenameColumn(5, "X")).Message);
         }
+
+        [Fact]
+        public void FormulaColumnsAreKeptAndCopiedToTheLikeNamedTable()
+        {
+            long destViewId = _standIn.NewSalesTable(_client, 2, _workspaceId);
+            long formulaId = _view.AddFormulaColumn("Total", "\"Price\" * 2", null);
+            _view.EditFormulaColumn(formulaId, "\"Price\" * 3", null);
+            _view.CopyFormulas(new List<string> { "Total" }, _workspaceId, null, 2);
+            long removedId = _view.AddFormulaColumn("Spare", "1", null);
+            _view.DeleteFormulaColumn(removedId, null);
+
+            JsonElement formula = Assert.Single(_view.GetFormulaColumns().EnumerateArray());
+            Assert.Equal(formulaId.ToString(), formula.GetProperty("formulaId").GetString());
+            Assert.Equal("\"Price\" * 3", formula.GetProperty("expression").GetString());
+            JsonElement copied = Assert.Single(_client.GetViewInstance(2, _workspaceId, destViewId).GetFormulaColumns().EnumerateArray());
+            Assert.Equal("Total", copied.GetProperty("formulaName").GetString());
+            Assert.Equal("\"Price\" * 3", copied.GetProperty("expression").GetString());
+        }
+
+        [Fact]
+        public void AggregateFormulasAreKeptPerView()
+        {
+            long formulaId = _view.AddAggregateFormula("Revenue", "sum(\"Price\")", null);
+            long removedId = _view.AddAggregateFormula("Spare", "count(*)", null);
+            _view.EditAggregateFormula(formulaId, "avg(\"Price\")", null);
+            _view.DeleteAggregateFormula(removedId, null);
+
+            JsonElement formula = Assert.Single(_view.GetAggregateFormulas().EnumerateArray());
+            Assert.Equal("avg(\"Price\")", formula.GetProperty("expression").GetString());
+            Assert.Empty(_view.GetFormulaColumns().EnumerateArray());
+        }
+
+        [Fact]
+        public void FormulaChangesAndCopiesFailForUnknownIdsAndTables()
+        {
+            _view.AddFormulaColumn("Total", "\"Price\" * 2", null);
+
+            Assert.Contains("No formula with ID 5", Assert.Throws<Exception>(() => _view.EditFormulaColumn(5, "1", null)).Message);
+            Assert.Throws<Exception>(() => _view.DeleteAggregateFormula(5, null));
+            Assert.Contains("has no table named Sales", Assert.Throws<Exception>(() => _view.CopyFormulas(new List<string> { "Total" }, _workspaceId + 1000, null, null)).Message);
+        }
+
+        [Fact]
+        public void MetadataShowsTheLastImportAndWhatDependsOnTheView()
+        {
+            long priceId = long.Parse(Column("Price").GetProperty("columnId").GetString());
+            long otherViewId = long.Parse(_bulk.ImportRawDataInNewTable("Prices", "csv", true, "Price\n1\n", null).GetProperty("viewId").GetString());
+            IViewAPI other = _client.GetViewInstance(1, _workspaceId, otherViewId);
+            other.AddLookup(long.Parse(other.GetTableMetadata().GetProperty("columns")[0].GetProperty("columnId").GetString()), _viewId, priceId, null);
+            long formulaId = _view.AddFormulaColumn("Total", "\"Price\" * 2", null);
+            _view.AddFormulaColumn("Label", "\"Item\"", null);
+            long copyId = _view.SaveAs("Sales copy", null);
+
+            JsonElement dependents = _view.GetColumnDependents(priceId);
+            Assert.Equal(3, _view.GetLastImportDetails().GetProperty("totalRowCount").GetInt32());
+            Assert.Equal(copyId.ToString(), Assert.Single(_view.GetViewDependents().EnumerateArray()).GetProperty("viewId").GetString());
+            Assert.Equal(formulaId.ToString(), Assert.Single(dependents.GetProperty("formulas").EnumerateArray()).GetProperty("formulaId").GetString());
+            Assert.Equal(otherViewId.ToString(), Assert.Single(dependents.GetProperty("lookups").EnumerateArray()).GetProperty("viewId").GetString());
+        }
+
+        [Fact]
+        public void ExportFollowsTheSortUntilItIsReset()
+        {
+            long priceId = long.Parse(Column("Price").GetProperty("columnId").GetString());
+            _view.SortDataByColumns(new List<long> { priceId }, 2, false, null);
+            string sorted = ExportCsv(_viewId);
+            _view.SortDataByColumns(null, null, true, null);
+
+            Assert.Equal("Region,Item,Price\nEast,Desk,2500\nWest,Book,300\nEast,Pen,12.5\n", sorted);
+            Assert.Equal(StandIn.SalesCsv, ExportCsv(_viewId));
+        }
+
+        [Fact]
+        public void TagsAreAddedAndRemovedByIdOrAll()
+        {
+            _view.AddTagsToView(new List<long> { 1, 2, 3 }, null);
+            _view.RemoveTagsFromView(new List<long> { 2 }, false, null);
+            string[] kept = _view.GetViewTags().EnumerateArray().Select(t => t.GetProperty("tagId").GetString()).ToArray();
+            _view.RemoveTagsFromView(null, true, null);
+
+            Assert.Equal(new[] { "1", "3" }, kept);
+            Assert.Empty(_view.GetViewTags().EnumerateArray());
+        }
+
+        [Fact]
+        public void AlertsAreKeptWithTheColumnsTheirRulesCanName()
+        {
+            var rules = new List<Dictionary<string, object>> { new Dictionary<string, object> { { "columnName", "Price" }, { "operator", ">" }, { "value", "1000" } } };
+            long alertId = _view.CreateAlert("Big sale", new Dictionary<string, object> { { "frequency", "daily" } }, rules, null);
+
+            JsonElement alert = Assert.Single(_view.GetAlertsInView().EnumerateArray());
+            Assert.Equal(alertId.ToString(), alert.GetProperty("alertId").GetString());
+            Assert.Equal("Price", alert.GetProperty("rules")[0].GetProperty("columnName").GetString());
+            Assert.Equal(new[] { "Region", "Item", "Price" }, _view.GetViewMetadataForAlert().GetProperty("columns").EnumerateArray().Select(c => c.GetProperty("columnName").GetString()));
+        }
     }
 }
