@@ -67,7 +67,7 @@ namespace BelriNor.Stubs
 
             app.MapGet(BulkPath + "/data", (HttpContext ctx) =>
             {
-                (List<string> columns, List<object[]> rows) = store.Workspace(ctx).Query(Str(Cfg(ctx), "sqlQuery"), new object[0]);
+                (List<string> columns, List<object[]> rows) = store.Workspace(ctx).Query(Str(Cfg(ctx), "sqlQuery"));
                 return ExportJob(store, ctx, Store.Format(columns, rows, Str(Cfg(ctx), "responseFormat")));
             });
 
@@ -93,11 +93,7 @@ namespace BelriNor.Stubs
         /// </summary>
         private static IResult ImportJob(Store store, HttpContext ctx, Dictionary<string, object> details)
         {
-            long jobId = store.NextId();
-            details["jobId"] = jobId.ToString();
-            details["jobStatus"] = "JOB COMPLETED";
-            store.ImportJobs[jobId] = new Job { Workspace = store.Workspace(ctx), Details = details };
-            return Ok(new Dictionary<string, object> { { "jobId", jobId.ToString() } });
+            return KeepJob(store, ctx, store.ImportJobs, details, null);
         }
 
         /// <summary>
@@ -105,14 +101,15 @@ namespace BelriNor.Stubs
         /// </summary>
         private static IResult ExportJob(Store store, HttpContext ctx, byte[] content)
         {
+            return KeepJob(store, ctx, store.ExportJobs, new Dictionary<string, object> { { "responseFormat", Str(Cfg(ctx), "responseFormat") } }, content);
+        }
+
+        private static IResult KeepJob(Store store, HttpContext ctx, Dictionary<long, Job> jobs, Dictionary<string, object> details, byte[] content)
+        {
             long jobId = store.NextId();
-            var details = new Dictionary<string, object>
-            {
-                { "jobId", jobId.ToString() },
-                { "jobStatus", "JOB COMPLETED" },
-                { "responseFormat", Str(Cfg(ctx), "responseFormat") }
-            };
-            store.ExportJobs[jobId] = new Job { Workspace = store.Workspace(ctx), Details = details, Content = content };
+            details["jobId"] = jobId.ToString();
+            details["jobStatus"] = "JOB COMPLETED";
+            jobs[jobId] = new Job { Workspace = store.Workspace(ctx), Details = details, Content = content };
             return Ok(new Dictionary<string, object> { { "jobId", jobId.ToString() } });
         }
 
@@ -190,19 +187,16 @@ namespace BelriNor.Stubs
         private static Dictionary<string, object> Import(View view, string importType, List<List<string>> rows, JsonElement config)
         {
             List<string> header = rows[0];
-            string table = Store.Quote(view.Name);
-            string insert = "INSERT INTO " + table + " (" + string.Join(", ", header.Select(Store.Quote)) + ") VALUES (" + string.Join(", ", header.Select((name, i) => "@p" + i)) + ")";
             string update = null;
             string[] matching = null;
             if (importType == "truncateadd")
             {
-                view.Workspace.Execute("DELETE FROM " + table, new object[0]);
+                view.Workspace.Execute("DELETE FROM " + Store.Quote(view.Name));
             }
             else if (importType == "updateadd")
             {
                 matching = (Str(config, "matchingColumns") ?? throw new Exception("updateadd needs matchingColumns")).Split(',').Select(name => name.Trim()).ToArray();
-                update = "UPDATE " + table + " SET " + string.Join(", ", header.Select((name, i) => Store.Quote(name) + " = @p" + i))
-                    + " WHERE " + string.Join(" AND ", matching.Select((name, j) => Store.Quote(name) + " = @p" + (header.Count + j)));
+                update = view.Update(header) + " WHERE " + string.Join(" AND ", matching.Select((name, j) => Store.Quote(name) + " = @p" + (header.Count + j)));
             }
             else if (importType != "append")
             {
@@ -213,7 +207,7 @@ namespace BelriNor.Stubs
                 List<object> values = header.Select((name, i) => i < row.Count && row[i] != "" ? row[i] : null).ToList<object>();
                 if (update == null || view.Workspace.Execute(update, values.Concat(matching.Select(name => values[header.IndexOf(name)]))) == 0)
                 {
-                    view.Workspace.Execute(insert, values);
+                    view.Workspace.Execute(view.Insert(header), values);
                 }
             }
             view.LastImport = new Dictionary<string, object>
@@ -236,7 +230,7 @@ namespace BelriNor.Stubs
             string selected = Str(config, "selectedColumns");
             IEnumerable<string> names = selected == null ? view.Columns.Select(c => c.Name) : selected.Split(',').Select(name => view.Column(name.Trim()).Name);
             string sql = "SELECT " + string.Join(", ", names.Select(Store.Quote)) + " FROM " + Store.Quote(view.Name) + Where(config);
-            (List<string> columns, List<object[]> rows) = view.Workspace.Query(sql + " ORDER BY " + view.OrderBy(), new object[0]);
+            (List<string> columns, List<object[]> rows) = view.Workspace.Query(sql + " ORDER BY " + view.OrderBy());
             return Store.Format(columns, rows, responseFormat);
         }
     }

@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json;
 using System.Threading;
 using System.Threading.Tasks;
@@ -124,6 +125,14 @@ namespace BelriNor.Stubs
         internal static bool Flag(JsonElement config, string key)
         {
             return string.Equals(Str(config, key), "true", StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// A config value that is an array of IDs.
+        /// </summary>
+        internal static IEnumerable<long> Ids(JsonElement config, string key)
+        {
+            return config.GetProperty(key).EnumerateArray().Select(id => id.GetInt64());
         }
 
         /// <summary>

@@ -71,6 +71,22 @@ namespace BelriNor.Stubs
         }
 
         /// <summary>
+        /// INSERT of the named columns into the view's table, their values @p0, @p1, ...
+        /// </summary>
+        public string Insert(List<string> names)
+        {
+            return "INSERT INTO " + Store.Quote(Name) + " (" + string.Join(", ", names.Select(Store.Quote)) + ") VALUES (" + string.Join(", ", names.Select((name, i) => "@p" + i)) + ")";
+        }
+
+        /// <summary>
+        /// UPDATE of the named columns of the view's table, their values @p0, @p1, ...
+        /// </summary>
+        public string Update(List<string> names)
+        {
+            return "UPDATE " + Store.Quote(Name) + " SET " + string.Join(", ", names.Select((name, i) => Store.Quote(name) + " = @p" + i));
+        }
+
+        /// <summary>
         /// The ORDER BY list of the view's sort, then import order.
         /// </summary>
         public string OrderBy()
@@ -102,7 +118,7 @@ namespace BelriNor.Stubs
         /// <summary>
         /// Runs SQL whose values are the parameters @p0, @p1, ... and returns the rows changed.
         /// </summary>
-        public int Execute(string sql, IEnumerable<object> args)
+        public int Execute(string sql, IEnumerable<object> args = null)
         {
             return Command(sql, args).ExecuteNonQuery();
         }
@@ -110,7 +126,7 @@ namespace BelriNor.Stubs
         /// <summary>
         /// Runs a query and returns its column names and rows.
         /// </summary>
-        public (List<string>, List<object[]>) Query(string sql, IEnumerable<object> args)
+        public (List<string>, List<object[]>) Query(string sql, IEnumerable<object> args = null)
         {
             using (SqliteDataReader reader = Command(sql, args).ExecuteReader())
             {
@@ -131,7 +147,7 @@ namespace BelriNor.Stubs
             SqliteCommand command = Db.CreateCommand();
             command.CommandText = sql;
             int i = 0;
-            foreach (object arg in args)
+            foreach (object arg in args ?? new object[0])
             {
                 command.Parameters.AddWithValue("@p" + i++, arg ?? DBNull.Value);
             }
@@ -213,7 +229,7 @@ namespace BelriNor.Stubs
         /// </summary>
         public View CreateView(Workspace workspace, string name, List<Column> columns)
         {
-            workspace.Execute("CREATE TABLE " + Quote(name) + " (" + string.Join(", ", columns.Select(c => Quote(c.Name) + " " + SqlType(c.Type))) + ")", new object[0]);
+            workspace.Execute("CREATE TABLE " + Quote(name) + " (" + string.Join(", ", columns.Select(c => Quote(c.Name) + " " + SqlType(c.Type))) + ")");
             var view = new View { Id = NextId(), Workspace = workspace, Name = name, Columns = columns };
             Views[view.Id] = view;
             return view;

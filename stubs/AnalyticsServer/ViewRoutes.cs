@@ -19,9 +19,8 @@ namespace BelriNor.Stubs
             {
                 View view = store.View(ctx);
                 List<JsonProperty> columns = Cfg(ctx).GetProperty("columns").EnumerateObject().ToList();
-                view.Workspace.Execute("INSERT INTO " + Store.Quote(view.Name) + " (" + string.Join(", ", columns.Select(c => Store.Quote(c.Name)))
-                    + ") VALUES (" + string.Join(", ", columns.Select((c, i) => "@p" + i)) + ")", columns.Select(c => c.Value.GetString()));
-                (List<string> names, List<object[]> rows) = view.Workspace.Query("SELECT * FROM " + Store.Quote(view.Name) + " WHERE rowid = last_insert_rowid()", new object[0]);
+                view.Workspace.Execute(view.Insert(columns.Select(c => c.Name).ToList()), columns.Select(c => c.Value.GetString()));
+                (List<string> names, List<object[]> rows) = view.Workspace.Query("SELECT * FROM " + Store.Quote(view.Name) + " WHERE rowid = last_insert_rowid()");
                 return Ok(new Dictionary<string, object> { { "columns", Store.Record(names, rows[0]) } });
             });
 
@@ -29,15 +28,14 @@ namespace BelriNor.Stubs
             {
                 View view = store.View(ctx);
                 List<JsonProperty> columns = Cfg(ctx).GetProperty("columns").EnumerateObject().ToList();
-                int updated = view.Workspace.Execute("UPDATE " + Store.Quote(view.Name) + " SET " + string.Join(", ", columns.Select((c, i) => Store.Quote(c.Name) + " = @p" + i))
-                    + Where(Cfg(ctx)), columns.Select(c => c.Value.GetString()));
+                int updated = view.Workspace.Execute(view.Update(columns.Select(c => c.Name).ToList()) + Where(Cfg(ctx)), columns.Select(c => c.Value.GetString()));
                 return Ok(new Dictionary<string, object> { { "updatedColumns", columns.Select(c => c.Name) }, { "updatedRows", updated.ToString() } });
             });
 
             app.MapDelete(ViewPath + "/rows", (HttpContext ctx) =>
             {
                 View view = store.View(ctx);
-                int deleted = view.Workspace.Execute("DELETE FROM " + Store.Quote(view.Name) + Where(Cfg(ctx)), new object[0]);
+                int deleted = view.Workspace.Execute("DELETE FROM " + Store.Quote(view.Name) + Where(Cfg(ctx)));
                 return Ok(new Dictionary<string, object> { { "deletedRows", deleted.ToString() } });
             });
 
@@ -45,7 +43,7 @@ namespace BelriNor.Stubs
             {
                 View view = store.View(ctx);
                 string name = Str(Cfg(ctx), "viewName");
-                view.Workspace.Execute("ALTER TABLE " + Store.Quote(view.Name) + " RENAME TO " + Store.Quote(name), new object[0]);
+                view.Workspace.Execute("ALTER TABLE " + Store.Quote(view.Name) + " RENAME TO " + Store.Quote(name));
                 view.Name = name;
                 return Ok();
             });
@@ -53,7 +51,7 @@ namespace BelriNor.Stubs
             app.MapDelete(ViewPath, (HttpContext ctx) =>
             {
                 View view = store.View(ctx);
-                view.Workspace.Execute("DROP TABLE " + Store.Quote(view.Name), new object[0]);
+                view.Workspace.Execute("DROP TABLE " + Store.Quote(view.Name));
                 store.Views.Remove(view.Id);
                 return Ok();
             });
@@ -64,7 +62,7 @@ namespace BelriNor.Stubs
                 string name = Str(Cfg(ctx), "viewName");
                 View copy = store.CreateView(view.Workspace, name, view.Columns.Select(c => store.NewColumn(c.Name, c.Type)).ToList());
                 string columns = string.Join(", ", view.Columns.Select(c => Store.Quote(c.Name)));
-                view.Workspace.Execute("INSERT INTO " + Store.Quote(name) + " (" + columns + ") SELECT " + columns + " FROM " + Store.Quote(view.Name) + " ORDER BY rowid", new object[0]);
+                view.Workspace.Execute("INSERT INTO " + Store.Quote(name) + " (" + columns + ") SELECT " + columns + " FROM " + Store.Quote(view.Name) + " ORDER BY rowid");
                 view.Dependents.Add(new Dictionary<string, object> { { "type", "saveas" }, { "viewId", copy.Id.ToString() }, { "viewName", name } });
                 return Ok(new Dictionary<string, object> { { "viewId", copy.Id.ToString() } });
             });
@@ -208,7 +206,7 @@ namespace BelriNor.Stubs
             {
                 View view = store.View(ctx);
                 Column column = store.NewColumn(Str(Cfg(ctx), "columnName"), Str(Cfg(ctx), "dataType"));
-                view.Workspace.Execute("ALTER TABLE " + Store.Quote(view.Name) + " ADD COLUMN " + Store.Quote(column.Name) + " " + Store.SqlType(column.Type), new object[0]);
+                view.Workspace.Execute("ALTER TABLE " + Store.Quote(view.Name) + " ADD COLUMN " + Store.Quote(column.Name) + " " + Store.SqlType(column.Type));
                 view.Columns.Add(column);
                 return Ok(new Dictionary<string, object> { { "columnId", column.Id.ToString() } });
             });
@@ -218,7 +216,7 @@ namespace BelriNor.Stubs
                 View view = store.View(ctx);
                 Column column = view.Column(Id(ctx, "column"));
                 string name = Str(Cfg(ctx), "columnName");
-                view.Workspace.Execute("ALTER TABLE " + Store.Quote(view.Name) + " RENAME COLUMN " + Store.Quote(column.Name) + " TO " + Store.Quote(name), new object[0]);
+                view.Workspace.Execute("ALTER TABLE " + Store.Quote(view.Name) + " RENAME COLUMN " + Store.Quote(column.Name) + " TO " + Store.Quote(name));
                 column.Name = name;
                 return Ok();
             });
@@ -227,7 +225,7 @@ namespace BelriNor.Stubs
             {
                 View view = store.View(ctx);
                 Column column = view.Column(Id(ctx, "column"));
-                view.Workspace.Execute("ALTER TABLE " + Store.Quote(view.Name) + " DROP COLUMN " + Store.Quote(column.Name), new object[0]);
+                view.Workspace.Execute("ALTER TABLE " + Store.Quote(view.Name) + " DROP COLUMN " + Store.Quote(column.Name));
                 view.Columns.Remove(column);
                 return Ok();
             });
@@ -260,7 +258,7 @@ namespace BelriNor.Stubs
             app.MapPut(ViewPath + "/columns/reorder", (HttpContext ctx) =>
             {
                 View view = store.View(ctx);
-                List<Column> first = Cfg(ctx).GetProperty("columns").EnumerateArray().Select(id => view.Column(id.GetInt64())).ToList();
+                List<Column> first = Ids(Cfg(ctx), "columns").Select(view.Column).ToList();
                 view.Columns = first.Concat(view.Columns.Except(first)).ToList();
                 return Ok();
             });
@@ -325,7 +323,7 @@ namespace BelriNor.Stubs
             {
                 View view = store.View(ctx);
                 JsonElement config = Cfg(ctx);
-                view.SortColumns = Flag(config, "resetSort") ? new List<Column>() : config.GetProperty("columns").EnumerateArray().Select(id => view.Column(id.GetInt64())).ToList();
+                view.SortColumns = Flag(config, "resetSort") ? new List<Column>() : Ids(config, "columns").Select(view.Column).ToList();
                 view.SortOrder = Str(config, "sortOrder") == "2" ? "DESC" : "ASC";
                 return Ok();
             });
@@ -338,14 +336,14 @@ namespace BelriNor.Stubs
             app.MapPost(ViewPath + "/tags", (HttpContext ctx) =>
             {
                 View view = store.View(ctx);
-                view.Tags = view.Tags.Union(Cfg(ctx).GetProperty("tagIds").EnumerateArray().Select(id => id.GetInt64())).ToList();
+                view.Tags = view.Tags.Union(Ids(Cfg(ctx), "tagIds")).ToList();
                 return Ok();
             });
 
             app.MapDelete(ViewPath + "/tags", (HttpContext ctx) =>
             {
                 View view = store.View(ctx);
-                view.Tags = Flag(Cfg(ctx), "dissociateAll") ? new List<long>() : view.Tags.Except(Cfg(ctx).GetProperty("tagIds").EnumerateArray().Select(id => id.GetInt64())).ToList();
+                view.Tags = Flag(Cfg(ctx), "dissociateAll") ? new List<long>() : view.Tags.Except(Ids(Cfg(ctx), "tagIds")).ToList();
                 return Ok();
             });
 
@@ -379,9 +377,9 @@ namespace BelriNor.Stubs
         private static IResult SetHidden(Store store, HttpContext ctx, bool hidden)
         {
             View view = store.View(ctx);
-            foreach (JsonElement id in Cfg(ctx).GetProperty("columnIds").EnumerateArray())
+            foreach (long id in Ids(Cfg(ctx), "columnIds"))
             {
-                view.Column(id.GetInt64()).Hidden = hidden;
+                view.Column(id).Hidden = hidden;
             }
             return Ok();
         }

@@ -7,25 +7,10 @@ using Xunit;
 
 namespace BelriNor.Tests
 {
-    [Collection("stand-in")]
-    public class BulkAPITests
+    public class BulkAPITests : StandInTests
     {
-        private readonly StandIn _standIn;
-        private readonly AnalyticsClient _client;
-        private readonly long _workspaceId;
-        private readonly IBulkAPI _bulk;
-
-        public BulkAPITests(StandIn standIn)
+        public BulkAPITests(StandIn standIn) : base(standIn)
         {
-            _standIn = standIn;
-            _client = standIn.Client();
-            _workspaceId = standIn.NewWorkspaceId();
-            _bulk = _client.GetBulkInstance(1, _workspaceId);
-        }
-
-        private string ExportCsv(long viewId, Dictionary<string, object> config = null)
-        {
-            return StandIn.Read(_bulk.ExportData(viewId, "csv", config));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -70,6 +71,31 @@ namespace BelriNor.Tests
         public void Dispose()
         {
             _app.StopAsync().Wait();
+        }
+    }
+
+    /// <summary>
+    /// Tests that drive a fresh workspace of org 1 through a signed-in client.
+    /// </summary>
+    [Collection("stand-in")]
+    public abstract class StandInTests
+    {
+        protected readonly StandIn _standIn;
+        protected readonly AnalyticsClient _client;
+        protected readonly long _workspaceId;
+        protected readonly IBulkAPI _bulk;
+
+        protected StandInTests(StandIn standIn)
+        {
+            _standIn = standIn;
+            _client = standIn.Client();
+            _workspaceId = standIn.NewWorkspaceId();
+            _bulk = _client.GetBulkInstance(1, _workspaceId);
+        }
+
+        protected string ExportCsv(long viewId, Dictionary<string, object> config = null)
+        {
+            return StandIn.Read(_bulk.ExportData(viewId, "csv", config));
         }
     }
 

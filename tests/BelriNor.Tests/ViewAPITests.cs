@@ -7,29 +7,15 @@ using Xunit;
 
 namespace BelriNor.Tests
 {
-    [Collection("stand-in")]
-    public class ViewAPITests
+    public class ViewAPITests : StandInTests
     {
-        private readonly StandIn _standIn;
-        private readonly AnalyticsClient _client;
-        private readonly long _workspaceId;
-        private readonly IBulkAPI _bulk;
         private readonly long _viewId;
         private readonly IViewAPI _view;
 
-        public ViewAPITests(StandIn standIn)
+        public ViewAPITests(StandIn standIn) : base(standIn)
         {
-            _standIn = standIn;
-            _client = standIn.Client();
-            _workspaceId = standIn.NewWorkspaceId();
-            _bulk = _client.GetBulkInstance(1, _workspaceId);
             _viewId = standIn.NewSalesTable(_client, 1, _workspaceId);
             _view = _client.GetViewInstance(1, _workspaceId, _viewId);
-        }
-
-        private string ExportCsv(long viewId)
-        {
-            return StandIn.Read(_bulk.ExportData(viewId, "csv"));
         }
 
         private string ExportSql(string sqlQuery)
