@@ -314,14 +314,14 @@ namespace BelriNor
             // Names become JSON array text, for example ["a","b"].
             config["formulaColumnNames"] = JToken.FromObject(formulaNames).ToString();
             config["destWorkspaceId"] = destWorkspaceId.ToString();
-            // The header is only set when destOrgId has a value.
+            // The header is only set when destOrgId has a value, and on a copy of the shared
+            // headers, so it goes with this request alone.
+            var headers = new Dictionary<string, string>(_reqHeaders);
             if (destOrgId.HasValue) 
             {
-                // Written into the shared headers, so the destination org header is then sent with
-                // every later request from this instance.
-                _reqHeaders["ZANALYTICS-DEST-ORGID"] = destOrgId.ToString();
+                headers["ZANALYTICS-DEST-ORGID"] = destOrgId.ToString();
             }
-            _aClient.SendAPIRequest("POST", apiUrl, config, _reqHeaders);
+            _aClient.SendAPIRequest("POST", apiUrl, config, headers);
         }
 
         /// <inheritdoc />

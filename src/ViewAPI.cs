@@ -313,15 +313,14 @@ namespace BelriNor
             config = config == null ? new Dictionary<string, object>() : config;
             config["formulaColumnNames"] = formulaNames;
             config["destWorkspaceId"] = destWorkspaceId;
-            // The header is only set when destOrgId has a value.
+            // The header is only set when destOrgId has a value, and on a copy of the shared
+            // headers, so it goes with this request alone.
+            var headers = new Dictionary<string, string>(_reqHeaders);
             if (destOrgId.HasValue) 
             {
-                // This writes into the shared header dictionary, so the destination org header
-                // stays on every later request from this instance, including calls that have
-                // nothing to do with copying.
-                _reqHeaders["ZANALYTICS-DEST-ORGID"] = destOrgId.ToString();
+                headers["ZANALYTICS-DEST-ORGID"] = destOrgId.ToString();
             }
-            _aClient.SendAPIRequest("POST", apiUrl, config, _reqHeaders);
+            _aClient.SendAPIRequest("POST", apiUrl, config, headers);
         }
 
         /// <inheritdoc />

@@ -151,6 +151,9 @@ namespace BelriNor.Tests
             long formulaId = _view.AddFormulaColumn("Total", "\"Price\" * 2", null);
             _view.EditFormulaColumn(formulaId, "\"Price\" * 3", null);
             _view.CopyFormulas(new List<string> { "Total" }, _workspaceId, null, 2);
+            long sameOrgWorkspaceId = _standIn.NewWorkspaceId();
+            long sameOrgViewId = _standIn.NewSalesTable(_client, 1, sameOrgWorkspaceId);
+            _view.CopyFormulas(new List<string> { "Total" }, sameOrgWorkspaceId, null, null);
             long removedId = _view.AddFormulaColumn("Spare", "1", null);
             _view.DeleteFormulaColumn(removedId, null);
 
@@ -160,6 +163,7 @@ namespace BelriNor.Tests
             JsonElement copied = Assert.Single(_client.GetViewInstance(2, _workspaceId, destViewId).GetFormulaColumns().EnumerateArray());
             Assert.Equal("Total", copied.GetProperty("formulaName").GetString());
             Assert.Equal("\"Price\" * 3", copied.GetProperty("expression").GetString());
+            Assert.Single(_client.GetViewInstance(1, sameOrgWorkspaceId, sameOrgViewId).GetFormulaColumns().EnumerateArray());
         }
 
         [Fact]
